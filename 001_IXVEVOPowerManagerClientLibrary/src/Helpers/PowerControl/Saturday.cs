@@ -1,0 +1,14 @@
+using System.Net.Http;
+using System.Xml.Serialization;
+
+namespace IXVEVO.PowerManagerClientLibrary.Helpers.PowerControl
+{    [XmlRoot(ElementName = "Saturday")]
+    public class Saturday
+    {
+        /// <summary>
+        /// Holds the time window for this day.
+        /// </summary>
+        [XmlElement(ElementName = "Timespan")]
+        public Timespan Timespan { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Net.Http;
+using System.Xml.Serialization;
+
+namespace IXVEVO.PowerManagerClientLibrary.Helpers.PowerControlICS
+{    [XmlType(AnonymousType = true)]
+    [XmlRoot(ElementName = "GetIntelligentHibernateTimesOutput", Namespace = "schemas-hp-com.casl", IsNullable = true)]
+    public class GetIntelligentHibernateTimesOutput
+    {
+        /// <summary>
+        /// The empty namespace keeps Output unqualified under the casl root. Changing it would stop
+        /// the element from matching on read.
+        /// </summary>
+        [XmlElement(ElementName = "Output", Namespace = "", IsNullable = true)]
+        public Output Output { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Net.Http;
+using System.Xml.Serialization;
+
+namespace IXVEVO.PowerManagerClientLibrary.Helpers.PowerControlICS
+{    [XmlRoot(ElementName = "Tuesday")]
+    public class Tuesday
+    {
+        /// <summary>
+        /// Holds this day's two time windows.
+        /// </summary>
+        [XmlElement(ElementName = "Timespan")]
+        public Timespan Timespan { get; set; }
+    }
+}
