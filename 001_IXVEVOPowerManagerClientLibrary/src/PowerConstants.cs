@@ -267,23 +267,23 @@ namespace IXVEVO.PowerManagerClientLibrary
         public const int WeekDays = 7;
 
         //Battery charge control 
-        public const string letHPData = "Let IXVEVO manage my battery charging";
+        public const string LetHPManageMyBatteryCharging = "Let IXVEVO manage my battery charging";
         /// <summary>
         /// Several display strings repeat the same text under different names, as at 199 and at 206
         /// to 208. Each constant must be changed on its own.
         /// </summary>
-        public const string letHPDatacq2 = "Let IXVEVO Manage My Battery Health";
+        public const string LetHPManageMyBatteryHealth = "Let IXVEVO Manage My Battery Health";
 
-        public const string letHPDatacq3 = "Let IXVEVO Manage My Battery Health";
+        public const string LetHPManageMyBatteryHealthQ600 = "Let IXVEVO Manage My Battery Health";
         //Manage health
-        public const string maxHealthData = "Maximize my battery health";
-        public const string maxHealthDatacq2 = "Maximize Battery Health";
+        public const string MaximizeMyBattery = "Maximize my battery health";
+        public const string MaximizeBatteryHealth = "Maximize Battery Health";
 
-        public const string maxHealthDatacq3 = "Maximize Battery Health Management";
+        public const string MaximizeMyBatteryHealthQ600 = "Maximize Battery Health Management";
         //setting management
-        public const string minHealthDatacq2 = "Minimize Battery Health Management";
-        public const string minHealthDatacq1 = "Minimize Battery Health Management";
-        public const string minHealthDatacq3 = "Minimize Battery Health Management";
+        public const string MinimizeBatteryHealthManagement = "Minimize Battery Health Management";
+        public const string MinimizeBatteryHealth = "Minimize Battery Health Management";
+        public const string MinimizeBatteryHealthQ600 = "Minimize Battery Health Management";
 
         public const string setYourBatterySchedule = "Set Your Battery Schedule";
         //Intelligent charging Scheduler

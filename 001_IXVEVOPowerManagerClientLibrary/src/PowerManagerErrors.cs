@@ -1,7 +1,5 @@
 namespace IXVEVO.PowerManagerClientLibrary
 {
-    using Windows.UI.Xaml.Controls;
-
     /// <summary>
     /// Power Manager Error Enum.
     /// </summary>

@@ -1,5 +1,3 @@
-using PowerManagerSDK.PowerManagerCent;
-
 namespace IXVEVO.PowerManagerClientLibrary.CASLAccess
 {
     /// <summary>

@@ -8,7 +8,6 @@ using Hp.Bridge.Client.SDKs.CaslSDK.Commands;
 using Hp.Bridge.Client.SDKs.CaslSDK.Helper;
 using Hp.Bridge.Client.SDKs.WMISDK;
 using Newtonsoft.Json.Linq;
-using PowerAccessLib;
 using System;
 using System.Text;
 using System.Threading.Tasks;

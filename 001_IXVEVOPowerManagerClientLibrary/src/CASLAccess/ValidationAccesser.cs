@@ -4,8 +4,6 @@ using IXVEVO.PowerManagerClientLibrary.Helpers;
 using System;
 using System.Threading.Tasks;
 using Windows.Data.Xml.Dom;
-using Windows.Devices.Enumeration;
-using Windows.UI.Xaml.Controls;
 
 // CASL access is done thorugh background task.
 

@@ -16,6 +16,8 @@ using Windows.Storage;
 using Windows.UI.Notifications;
 using Windows.UI.ViewManagement;
 using static Windows.ApplicationModel.Package;
+using PowerControl = IXVEVO.PowerManagerClientLibrary.Helpers.PowerControl;
+using PowerControlICS = IXVEVO.PowerManagerClientLibrary.Helpers.PowerControlICS;
 
 namespace IXVEVO.PowerManagerClientLibrary.ViewModel
 {
@@ -714,7 +716,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
 
                 // The response is parsed only when validation is SUCCESS or MIKEnabled. The format
                 // differs between Fusion and CASL access.
-                if (IsValidationFailure == PowerManagerErrors.SUCCESS || IsValidationFailure == PowerManagerErrors.MIKEnabled)
+                if (IsValidationFailure == PowerManagerErrors.NoError || IsValidationFailure == PowerManagerErrors.MIKEnabled)
                 {
                     if (IsFusionAccess)
                     {

@@ -417,7 +417,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
             {
                 string _data =
                     await AppServiceAccess.Instance.ServiceGetCasl("PowerControl.PeakShift");
-                if (IsValidationFailure == PowerManagerErrors.None ||
+                if (IsValidationFailure == PowerManagerErrors.NoError ||
                     IsValidationFailure == PowerManagerErrors.MIKEnabled)
                 {
                     if (IsFusionAccess)

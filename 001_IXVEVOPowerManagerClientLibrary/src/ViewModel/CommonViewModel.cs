@@ -5,8 +5,6 @@ using IXVEVO.PowerManagerClientLibrary.CASLAccess;
 using IXVEVO.PowerManagerClientLibrary.Helpers;
 using Hp.Bridge.Client.SDKs.CaslSDK.Commands;
 using Microsoft.Toolkit.Uwp.Helpers;
-using PowerManagerSDK.Commands;
-using Rise.Common.Constants;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -41,6 +39,8 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
         internal static PowerManagerErrors IsValidationFailure { get; set; }
 
         internal static Boolean IsBatteryChargeSupported { get; set; }
+
+        internal static Boolean IsPeakShiftSupported { get; set; }
 
         internal static Boolean IsAnalyticAvailable { get; set; }
 

@@ -1,6 +1,5 @@
 namespace IXVEVO.PowerManagerClientLibrary.ViewModel
 {
-    using Hp.Bridge.Client.SDKs.Casl.Constants;
     using Hp.Bridge.Client.SDKs.CaslSDK.Commands;
     using Microsoft.Toolkit.Uwp.Notifications;
     using System;
@@ -549,7 +548,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
         internal virtual void SetPowerValuesObject()
         {
             // If access is allowed, then set the Peak values.
-            if (CommonViewModel.IsValidationFailure == PowerManagerErrors.NoFailure || CommonViewModel.IsValidationFailure == PowerManagerErrors.MIKEnabled)
+            if (CommonViewModel.IsValidationFailure == PowerManagerErrors.NoError || CommonViewModel.IsValidationFailure == PowerManagerErrors.MIKEnabled)
             {
                 if (CommonViewModel.IsValidationFailure == PowerManagerErrors.MIKEnabled)
                 {
@@ -1101,7 +1100,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
         /// </summary>
         internal virtual void UpdateBatteryThreshold()
         {
-            if (CommonViewModel.IsValidationFailure == PowerManagerErrors.NoFailure || CommonViewModel.IsValidationFailure == PowerManagerErrors.MIKEnabled)
+            if (CommonViewModel.IsValidationFailure == PowerManagerErrors.NoError || CommonViewModel.IsValidationFailure == PowerManagerErrors.MIKEnabled)
             {
                 this.isThresholSet = true;
                 var value = this.thresholdAccessor.BatteryThresholdValue;
@@ -1277,7 +1276,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                 this.IsManagedMode = false;
 
                 // If the validation fails, then don't access the CASL file
-                if (CommonViewModel.IsValidationFailure == PowerManagerErrors.NoFailure || CommonViewModel.IsValidationFailure == PowerManagerErrors.MIKEnabled)
+                if (CommonViewModel.IsValidationFailure == PowerManagerErrors.NoError || CommonViewModel.IsValidationFailure == PowerManagerErrors.MIKEnabled)
                 {
                     if (CommonViewModel.IsValidationFailure == PowerManagerErrors.MIKEnabled)
                     {

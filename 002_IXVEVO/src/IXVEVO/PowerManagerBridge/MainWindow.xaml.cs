@@ -9,8 +9,6 @@ using Windows.ApplicationModel;
 using Windows.ApplicationModel.AppService;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
-using Windows.Services.Store;
-using Windows.UI.Popups;
 using System.Management;
 using System.Text.RegularExpressions;
 

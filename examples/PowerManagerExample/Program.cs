@@ -1,0 +1,53 @@
+// The library's example: it plays the app host (the UI thread and the intelligent-charging service), creates the
+// library's view models as the app does, calls each job on the simulated laptop and prints what comes back.
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using IXVEVO.PowerManagerBackgroundTask.Helpers;
+using IXVEVO.PowerManagerClientLibrary.ViewModel;
+using Stubs;
+using Windows.ApplicationModel.Background;
+using Windows.UI.Xaml;
+
+namespace PowerManagerExample
+{
+    public static class Program
+    {
+        public static int Main()
+        {
+            using (new IntelligentChargingService(ICSConstants.ICSCommunicator))
+            {
+                Application.Start(async p =>
+                {
+                    try
+                    {
+                        await RunJobs();
+                    }
+                    catch (Exception e)
+                    {
+                        Console.Error.WriteLine(e);
+                        Environment.ExitCode = 1;
+                    }
+                    finally
+                    {
+                        Application.Current.Exit();
+                    }
+                });
+            }
+
+            return Environment.ExitCode;
+        }
+
+        private static async Task RunJobs()
+        {
+            #region App start
+            var common = new CommonViewModel();
+            Console.WriteLine($"Fusion available: {common.CheckIfFusionAvailable()}");
+            Console.WriteLine($"Validation: {await common.ValidatePowerManager()}");
+            common.BackgroundServiceRegistration();
+            Console.WriteLine($"Background tasks: {string.Join(", ", BackgroundTaskRegistration.AllTasks.Values.Select(t => t.Name))}");
+            Console.WriteLine($"System control supported: {await common.CheckIfSystemControlSupported()}");
+            #endregion
+        }
+    }
+}

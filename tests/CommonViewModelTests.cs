@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using IXVEVO.PowerManagerClientLibrary.ViewModel;
+using Windows.ApplicationModel.AppService;
+using Windows.Foundation.Collections;
+using Xunit;
+
+namespace IXVEVO.PowerManagerClientLibrary.Tests
+{
+    public class CommonViewModelTests
+    {
+        private const string EmptyPeakShift = "<GetPeakShiftTimesOutput><Output><Data><Sunday><Timespan /></Sunday><Monday><Timespan /></Monday><Tuesday><Timespan /></Tuesday>"
+            + "<Wednesday><Timespan /></Wednesday><Thursday><Timespan /></Thursday><Friday><Timespan /></Friday><Saturday><Timespan /></Saturday></Data></Output></GetPeakShiftTimesOutput>";
+
+        [Fact]
+        public void FusionIsAvailableOnlyWithTheCustomCapability()
+        {
+            var laptop = Host.Reset();
+            var viewModel = new CommonViewModel();
+            Assert.True(viewModel.CheckIfFusionAvailable());
+
+            laptop.CustomCapabilityAvailable = false;
+            Assert.False(viewModel.CheckIfFusionAvailable());
+        }
+
+        [Fact]
+        public async Task ValidatingTheDefaultLaptopAnswersNoErrorWithBothFeatures()
+        {
+            Host.Reset();
+            var viewModel = new CommonViewModel();
+
+            Assert.Equal(PowerManagerErrors.NoError, await viewModel.ValidatePowerManager());
+            Assert.True(CommonViewModel.IsPeakShiftSupported);
+            Assert.True(CommonViewModel.IsBatteryChargeSupported);
+        }
+
+        [Theory]
+        [InlineData("manufacturer", PowerManagerErrors.NotHPMachine)]
+        [InlineData("powercontrol2", PowerManagerErrors.PowerControlNotSupported)]
+        [InlineData("enabled", PowerManagerErrors.BiosPowerControlNotEnabled)]
+        public async Task ValidationNamesTheFirstFailingCheck(string failing, PowerManagerErrors expected)
+        {
+            var laptop = Host.Reset();
+            laptop.Manufacturer = failing == "manufacturer" ? "Other" : laptop.Manufacturer;
+            laptop.PowerControl2Supported = failing != "powercontrol2";
+            laptop.PowerControlEnabled = failing != "enabled";
+            var viewModel = new CommonViewModel();
+
+            Assert.Equal(expected, await viewModel.ValidatePowerManager());
+            Assert.Equal(expected, CommonViewModel.IsValidationFailure);
+        }
+
+        [Fact]
+        public void BackgroundServicesAreRegisteredOnceEach()
+        {
+            Host.Reset();
+            var viewModel = new CommonViewModel();
+
+            viewModel.BackgroundServiceRegistration();
+            viewModel.BackgroundServiceRegistration();
+
+            var names = new List<string>();
+            foreach (var task in Windows.ApplicationModel.Background.BackgroundTaskRegistration.AllTasks.Values)
+            {
+                names.Add(task.Name);
+            }
+
+            names.Sort();
+            Assert.Equal(new[] { "ApplicationTriggeredICSService", "TimeTriggeredPMNotificationService", "UserLoginTriggeredPMNotificationService" }, names);
+        }
+
+        [Fact]
+        public async Task SystemControlIsSupportedAndItsTaskFollowsTheLaptop()
+        {
+            var laptop = Host.Reset();
+            var viewModel = new CommonViewModel();
+            Assert.True(await viewModel.CheckIfSystemControlSupported());
+            Assert.True(Host.HasTask("SessionConnectedTriggeredTaskName"));
+
+            laptop.SystemBoardId = "1234";
+            Assert.True(await viewModel.CheckIfSystemControlSupported());
+            laptop.SystemControlFeatureSupported = false;
+            Assert.False(await viewModel.CheckIfSystemControlSupported());
+            Assert.False(Host.HasTask("SessionConnectedTriggeredTaskName"));
+
+            laptop = Host.Reset();
+            Assert.True(await viewModel.CheckIfSystemControlSupported());
+            laptop.DeviceMode = null;
+            Assert.False(await viewModel.CheckIfSystemControlSupported());
+            Assert.False(Host.HasTask("SessionConnectedTriggeredTaskName"));
+        }
+
+        [Theory]
+        [InlineData("Let IXVEVO manage my battery charging", "false", PowerManagerErrors.NoError, PowerConstants.BatteryChargeControlMode.Let_HP_Manage_My_Battery)]
+        [InlineData("Maximize my battery health", "true", PowerManagerErrors.MIKEnabled, PowerConstants.BatteryChargeControlMode.Unknown)]
+        [InlineData("0x80000006", "false", PowerManagerErrors.ProcessNotSigned, PowerConstants.BatteryChargeControlMode.Unknown)]
+        [InlineData("0x80000004", "false", PowerManagerErrors.InValidCommandType, PowerConstants.BatteryChargeControlMode.Unknown)]
+        public void RequestsGoThroughTheBridgeWithoutFusion(string response, string mik, PowerManagerErrors validation, PowerConstants.BatteryChargeControlMode mode)
+        {
+            var laptop = Host.Reset();
+            laptop.CustomCapabilityAvailable = false;
+            var requests = new List<ValueSet>();
+            AppServiceConnection.Listen("PowerManagerService", CommonViewModel.SetAppServiceConnection);
+            var bridge = new AppServiceConnection { AppServiceName = "PowerManagerService" };
+            bridge.RequestReceived += (sender, args) =>
+            {
+                requests.Add(args.Request.Message);
+                var isPeakShift = (string)args.Request.Message["value"] == PowerConstants.Peakshiftcommand;
+                args.Request.SendResponseAsync(new ValueSet { { "response", isPeakShift ? EmptyPeakShift : response }, { "mik", mik } });
+            };
+
+            Host.OnUiThread(async () =>
+            {
+                Assert.Equal(AppServiceConnectionStatus.Success, await bridge.OpenAsync());
+                var viewModel = new BatteryChargeViewModel();
+                Assert.Equal(mode, await viewModel.GetCurrentBatteryModeSelection());
+                Assert.Equal(validation, CommonViewModel.IsValidationFailure);
+                Assert.True(await viewModel.SetLetHPManageMyBatterySelection());
+            });
+
+            Assert.Equal("getCasl", requests[0]["request"]);
+            Assert.Equal(PowerConstants.BatteryChargeControlCaslcommand, requests[0]["value"]);
+            var set = requests[requests.Count - 1];
+            Assert.Equal("setCasl", set["request"]);
+            Assert.Equal(PowerConstants.BatteryChargeControlCaslcommand, set["value"]);
+            Assert.Equal(PowerConstants.LetHPManageMyBatteryCharging, set["setvalue"]);
+        }
+    }
+}
