@@ -48,6 +48,18 @@ namespace PowerManagerExample
             Console.WriteLine($"Background tasks: {string.Join(", ", BackgroundTaskRegistration.AllTasks.Values.Select(t => t.Name))}");
             Console.WriteLine($"System control supported: {await common.CheckIfSystemControlSupported()}");
             #endregion
+
+            #region Battery status
+            var status = new BatteryStatusViewModel();
+            var battery = await status.GetBatteryInfo();
+            Console.WriteLine($"Battery: design {battery.DesignCapacity}, full charge {battery.FullChargeCapacity}, {battery.Temperature}, serial {battery.SerialNumber}, cycles {battery.CycleCount}");
+            Console.WriteLine($"Battery health: {status.GetBatteryHealthStatusDetails()}");
+            Console.WriteLine($"Remaining charge: {status.GetRemainingBatteryPercentage()}%");
+            SimulatedLaptop.Current.RemainingCapacityInMilliwattHours = 33264;
+            await Task.Yield();
+            Console.WriteLine($"Remaining charge after the battery report changed: {status.RemainingBatteryPercentage}%");
+            Console.WriteLine($"Battery mode: {await status.GetCurrentBatteryModeSelection()}");
+            #endregion
         }
     }
 }
