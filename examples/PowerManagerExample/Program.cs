@@ -4,9 +4,11 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using IXVEVO.PowerManagerBackgroundTask.Helpers;
+using IXVEVO.PowerManagerClientLibrary.CASLAccess;
 using IXVEVO.PowerManagerClientLibrary.ViewModel;
 using Stubs;
 using Windows.ApplicationModel.Background;
+using Windows.Storage;
 using Windows.UI.Xaml;
 
 namespace PowerManagerExample
@@ -15,7 +17,7 @@ namespace PowerManagerExample
     {
         public static int Main()
         {
-            using (new IntelligentChargingService(ICSConstants.ICSCommunicator))
+            using (var service = new IntelligentChargingService(ICSConstants.ICSCommunicator))
             {
                 Application.Start(async p =>
                 {
@@ -33,6 +35,7 @@ namespace PowerManagerExample
                         Application.Current.Exit();
                     }
                 });
+                Console.WriteLine($"Intelligent-charging service received: {string.Join(", ", service.Messages)}");
             }
 
             return Environment.ExitCode;
@@ -59,6 +62,22 @@ namespace PowerManagerExample
             await Task.Yield();
             Console.WriteLine($"Remaining charge after the battery report changed: {status.RemainingBatteryPercentage}%");
             Console.WriteLine($"Battery mode: {await status.GetCurrentBatteryModeSelection()}");
+            #endregion
+
+            #region Battery charge modes
+            var charge = new BatteryChargeViewModel();
+            Console.WriteLine($"Charge mode: {await charge.GetCurrentBatteryModeSelection()}");
+            Console.WriteLine($"Health manager: {charge.CheckIfBatteryHealthModeManagerSupported()}, ICS: {await charge.CheckIfICSSupported()}, IHS: {await charge.CheckIHSSupported()}");
+            Console.WriteLine($"Maximize battery health: {await charge.SetMaximizeBatteryHealthSelection()}, laptop: {SimulatedLaptop.Current.BatteryChargeControl}");
+            Console.WriteLine($"Minimize battery health management: {await charge.SetMinimizeBatteryHealthSelection()}, laptop: {SimulatedLaptop.Current.BatteryChargeControl}");
+            Console.WriteLine($"Let IXVEVO manage: {await charge.SetLetHPManageMyBatterySelection()}, laptop: {SimulatedLaptop.Current.BatteryChargeControl}, mode: {await charge.GetCurrentBatteryModeSelection()}");
+            Console.WriteLine($"Background tasks: {string.Join(", ", BackgroundTaskRegistration.AllTasks.Values.Select(t => t.Name))}");
+            // The background task clears this once its exchange with the intelligent-charging service is done.
+            ApplicationData.Current.LocalSettings.Values[ICSConstants.IsCommunicationOngoing] = "false";
+            Console.WriteLine($"Intelligent charging off: {await charge.SetIntelligentChargeScheulerOff()}, mode: {await charge.GetCurrentBatteryModeSelection()}");
+            Console.WriteLine($"Set your battery schedule: {await charge.SetYourBatterySchedulerSelection()}");
+            Console.WriteLine($"Background tasks: {string.Join(", ", BackgroundTaskRegistration.AllTasks.Values.Select(t => t.Name))}");
+            Console.WriteLine($"Model supports the scheduler: {new PowerAccesser().ModelNameValue}");
             #endregion
         }
     }
