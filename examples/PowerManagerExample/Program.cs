@@ -3,6 +3,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using IXVEVO.Analytics.Consent;
+using IXVEVO.Analytics.Session;
 using IXVEVO.PowerManagerBackgroundTask.Helpers;
 using IXVEVO.PowerManagerClientLibrary.CASLAccess;
 using IXVEVO.PowerManagerClientLibrary.ViewModel;
@@ -39,6 +41,11 @@ namespace PowerManagerExample
             }
 
             return Environment.ExitCode;
+        }
+
+        private static string Schedule(SetBatteryScheduleViewModel schedule)
+        {
+            return string.Join(", ", schedule.SelectedPeakList.Select(day => $"{day.PeakDay} {day.PeakStartTime ?? "--"}-{day.PeakEndTime ?? "--"}"));
         }
 
         private static async Task RunJobs()
@@ -78,6 +85,32 @@ namespace PowerManagerExample
             Console.WriteLine($"Set your battery schedule: {await charge.SetYourBatterySchedulerSelection()}");
             Console.WriteLine($"Background tasks: {string.Join(", ", BackgroundTaskRegistration.AllTasks.Values.Select(t => t.Name))}");
             Console.WriteLine($"Model supports the scheduler: {new PowerAccesser().ModelNameValue}");
+            #endregion
+
+            #region Charging schedule and threshold
+            var schedule = new SetBatteryScheduleViewModel();
+            await schedule.GetCurrentPeakShiftAndThresholdValues();
+            Console.WriteLine($"Threshold: {schedule.ThresholdSliderValue}, schedule: {Schedule(schedule)}");
+            DateTime today = DateTime.Today;
+            Console.WriteLine($"Monday 17:00-20:00: {schedule.SetPeakShiftInput(DayOfWeek.Monday, today.AddHours(17), today.AddHours(20))}");
+            Console.WriteLine($"Tuesday 17:15-20:00: {schedule.SetPeakShiftInput(DayOfWeek.Tuesday, today.AddHours(17.25), today.AddHours(20))}");
+            schedule.ThresholdSliderValue = 43;
+            Console.WriteLine($"Threshold slider set to 43: {schedule.ThresholdSliderValue}");
+            AnalyticsSession.Consent.ProcessingPermissions.ProductEnhancement = ProcessingPermissions.ProcessingPermissionValue.Granted;
+            var applied = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            schedule.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(schedule.SelectedPeakList))
+                {
+                    applied.TrySetResult(true);
+                }
+            };
+            schedule.ApplyChargeSchedulerAndBatteryThresholdChanges();
+            await applied.Task;
+            Console.WriteLine($"Applied: laptop threshold {SimulatedLaptop.Current.BatterySwitchThreshold}, laptop's Monday {string.Join("-", SimulatedLaptop.Current.PeakShift["Monday"].Values)}, read back: {Schedule(schedule)}");
+            Console.WriteLine($"Analytics sent: {string.Join(", ", AnalyticsSession.Sent.Select(e => e["eventname"] + " " + e["eventpar1"]))}");
+            schedule.RestoreDefaultsForChargeSchedulerAndBatteryThresholdChanges();
+            Console.WriteLine($"Restored: threshold {schedule.ThresholdSliderValue}, schedule: {Schedule(schedule)}");
             #endregion
         }
     }
