@@ -112,6 +112,16 @@ namespace PowerManagerExample
             schedule.RestoreDefaultsForChargeSchedulerAndBatteryThresholdChanges();
             Console.WriteLine($"Restored: threshold {schedule.ThresholdSliderValue}, schedule: {Schedule(schedule)}");
             #endregion
+
+            #region System control
+            var system = new SystemControlViewModel();
+            system.BatterySaverStatusChanged += (sender, e) => Console.WriteLine("Battery saver status changed");
+            Console.WriteLine($"Device mode: {await system.GetCurrentDeviceMode()}");
+            Console.WriteLine($"Set device mode Cool: {await system.SetDeviceMode(DeviceModes.Cool)}, now {await system.GetCurrentDeviceMode()}");
+            Console.WriteLine($"OLED supported: {system.IsOledSupported()}, on: {system.OledToggleOn()}, status: {system.GetOledToggleStatus()}, task: {BackgroundTaskRegistration.AllTasks.Values.Any(t => t.Name == "OLEDBackgroundTask")}");
+            Console.WriteLine($"OLED off: {system.OledToggleOff()}, status: {system.GetOledToggleStatus()}, task: {BackgroundTaskRegistration.AllTasks.Values.Any(t => t.Name == "OLEDBackgroundTask")}");
+            SimulatedLaptop.Current.EnergySaverOn = true;
+            #endregion
         }
     }
 }
