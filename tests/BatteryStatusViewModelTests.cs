@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using IXVEVO.PowerManagerClientLibrary.ViewModel;
-using Windows.ApplicationModel.AppService;
-using Windows.Foundation.Collections;
 using Windows.Storage;
 using Xunit;
 using static IXVEVO.PowerManagerClientLibrary.PowerConstants;
@@ -104,20 +102,12 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
         {
             var laptop = Host.Reset();
             laptop.CustomCapabilityAvailable = false;
-            var requests = new List<ValueSet>();
-            AppServiceConnection.Listen("PowerManagerService", CommonViewModel.SetAppServiceConnection);
-            var bridge = new AppServiceConnection { AppServiceName = "PowerManagerService" };
-            bridge.RequestReceived += (sender, args) =>
-            {
-                requests.Add(args.Request.Message);
-                string info = "<GetBatteryInfoOutput xmlns=\"schemas-hp-com.casl\"><Output><Data><DesignCapacity>4000</DesignCapacity><LastFullChargeCapacity>3600</LastFullChargeCapacity>"
-                    + "<CycleCount>120</CycleCount><Temperature>30</Temperature><DesignVoltage>11550</DesignVoltage><SerialNumber>S1</SerialNumber></Data></Output></GetBatteryInfoOutput>";
-                args.Request.SendResponseAsync(new ValueSet { { "response", info }, { "mik", "false" } });
-            };
+            string info = "<GetBatteryInfoOutput xmlns=\"schemas-hp-com.casl\"><Output><Data><DesignCapacity>4000</DesignCapacity><LastFullChargeCapacity>3600</LastFullChargeCapacity>"
+                + "<CycleCount>120</CycleCount><Temperature>30</Temperature><DesignVoltage>11550</DesignVoltage><SerialNumber>S1</SerialNumber></Data></Output></GetBatteryInfoOutput>";
+            var requests = Host.ConnectBridge(request => info);
 
             Host.OnUiThread(async () =>
             {
-                await bridge.OpenAsync();
                 var details = await new BatteryStatusViewModel().GetBatteryInfo();
                 Assert.Equal("46 WHr", details.DesignCapacity);
                 Assert.Equal("90%", details.FullChargeCapacity);

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using IXVEVO.PowerManagerClientLibrary.ViewModel;
-using Windows.ApplicationModel.AppService;
-using Windows.Foundation.Collections;
 using Xunit;
 
 namespace IXVEVO.PowerManagerClientLibrary.Tests
@@ -99,19 +97,10 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
         {
             var laptop = Host.Reset();
             laptop.CustomCapabilityAvailable = false;
-            var requests = new List<ValueSet>();
-            AppServiceConnection.Listen("PowerManagerService", CommonViewModel.SetAppServiceConnection);
-            var bridge = new AppServiceConnection { AppServiceName = "PowerManagerService" };
-            bridge.RequestReceived += (sender, args) =>
-            {
-                requests.Add(args.Request.Message);
-                var isPeakShift = (string)args.Request.Message["value"] == PowerConstants.Peakshiftcommand;
-                args.Request.SendResponseAsync(new ValueSet { { "response", isPeakShift ? EmptyPeakShift : response }, { "mik", mik } });
-            };
+            var requests = Host.ConnectBridge(request => (string)request["value"] == PowerConstants.Peakshiftcommand ? EmptyPeakShift : response, mik);
 
             Host.OnUiThread(async () =>
             {
-                Assert.Equal(AppServiceConnectionStatus.Success, await bridge.OpenAsync());
                 var viewModel = new BatteryChargeViewModel();
                 Assert.Equal(mode, await viewModel.GetCurrentBatteryModeSelection());
                 Assert.Equal(validation, CommonViewModel.IsValidationFailure);

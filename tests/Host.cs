@@ -1,5 +1,6 @@
 // Plays the app host for the tests: the UI thread, and the state that every test sets up afresh.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -9,7 +10,9 @@ using IXVEVO.Analytics.Session;
 using IXVEVO.PowerManagerClientLibrary;
 using IXVEVO.PowerManagerClientLibrary.ViewModel;
 using Stubs;
+using Windows.ApplicationModel.AppService;
 using Windows.ApplicationModel.Background;
+using Windows.Foundation.Collections;
 using Windows.Storage;
 using Windows.UI.Notifications;
 using Windows.UI.Xaml;
@@ -49,6 +52,24 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
             CommonViewModel.IsPeakShiftSupported = false;
             CommonViewModel.IsBatteryChargeSupported = false;
             return SimulatedLaptop.Current;
+        }
+
+        /// <summary>
+        /// Opens the bridge's connection to the app, which the app takes as its own; the bridge answers each
+        /// request with the response given for it, and keeps the requests.
+        /// </summary>
+        internal static List<ValueSet> ConnectBridge(Func<ValueSet, string> response, string mik = "false")
+        {
+            var requests = new List<ValueSet>();
+            AppServiceConnection.Listen("PowerManagerService", CommonViewModel.SetAppServiceConnection);
+            var bridge = new AppServiceConnection { AppServiceName = "PowerManagerService" };
+            bridge.RequestReceived += (sender, args) =>
+            {
+                requests.Add(args.Request.Message);
+                args.Request.SendResponseAsync(new ValueSet { { "response", response(args.Request.Message) }, { "mik", mik } });
+            };
+            Assert.Equal(AppServiceConnectionStatus.Success, bridge.OpenAsync().Result);
+            return requests;
         }
 
         internal static bool HasTask(string name)
