@@ -17,9 +17,11 @@ namespace Stubs
     {
         private readonly CancellationTokenSource stop = new CancellationTokenSource();
 
+        private readonly Task serving;
+
         public IntelligentChargingService(string pipeName)
         {
-            Task.Run(() => Serve(pipeName));
+            serving = Task.Run(() => Serve(pipeName));
         }
 
         /// <summary>
@@ -27,9 +29,13 @@ namespace Stubs
         /// </summary>
         public BlockingCollection<string> Messages { get; } = new BlockingCollection<string>();
 
+        /// <summary>
+        /// Stops serving, and returns once the pipe is closed.
+        /// </summary>
         public void Dispose()
         {
             stop.Cancel();
+            serving.Wait();
         }
 
         private async Task Serve(string pipeName)

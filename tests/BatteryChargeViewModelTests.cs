@@ -222,7 +222,6 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
         public void OnlyAG9ModelSupportsTheScheduler()
         {
             var laptop = Host.Reset();
-            new CommonViewModel();
             Assert.True(new PowerAccesser().ModelNameValue);
             laptop.ModelName = "IXVEVO Laptop 14 G8";
             Assert.False(new PowerAccesser().ModelNameValue);

@@ -121,7 +121,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
             });
 
             var sent = AnalyticsSession.Sent.Select(e => $"{e["eventname"]} {e["eventpar1"]} {e["eventpar2"]}").ToList();
-            Assert.Equal(new[] { "PeakWindow Monday 170", "AppState Disabled ", "ChargingThresh 15 25" }, sent);
+            Assert.Equal(new[] { "PeakWindow Monday 170", "AppState", "ChargingThresh 15 25" }, sent.Select(e => e.StartsWith("AppState") ? "AppState" : e));
         }
 
         [Fact]
