@@ -9,7 +9,9 @@ using IXVEVO.PowerManagerBackgroundTask.Helpers;
 using IXVEVO.PowerManagerClientLibrary.CASLAccess;
 using IXVEVO.PowerManagerClientLibrary.ViewModel;
 using Stubs;
+using Windows.ApplicationModel.AppService;
 using Windows.ApplicationModel.Background;
+using Windows.Foundation.Collections;
 using Windows.Storage;
 using Windows.UI.Xaml;
 
@@ -121,6 +123,26 @@ namespace PowerManagerExample
             Console.WriteLine($"OLED supported: {system.IsOledSupported()}, on: {system.OledToggleOn()}, status: {system.GetOledToggleStatus()}, task: {BackgroundTaskRegistration.AllTasks.Values.Any(t => t.Name == "OLEDBackgroundTask")}");
             Console.WriteLine($"OLED off: {system.OledToggleOff()}, status: {system.GetOledToggleStatus()}, task: {BackgroundTaskRegistration.AllTasks.Values.Any(t => t.Name == "OLEDBackgroundTask")}");
             SimulatedLaptop.Current.EnergySaverOn = true;
+            #endregion
+
+            #region Through the bridge
+            // Without the custom capability the app reaches the firmware through the desktop bridge, a Windows program
+            // that does not run here: the example answers in its place, as its MainWindow does on a managed (MIK) machine.
+            SimulatedLaptop.Current.CustomCapabilityAvailable = false;
+            AppServiceConnection.Listen("PowerManagerService", CommonViewModel.SetAppServiceConnection);
+            var bridge = new AppServiceConnection { AppServiceName = "PowerManagerService" };
+            bridge.RequestReceived += (sender, args) =>
+            {
+                Console.WriteLine($"Bridge received: {string.Join(", ", args.Request.Message.Select(m => m.Key + "=" + m.Value))}");
+                args.Request.SendResponseAsync(new ValueSet { { "response", SimulatedLaptop.Current.BatteryChargeControl }, { "mik", "true" } });
+            };
+            Console.WriteLine($"Bridge connection: {await bridge.OpenAsync()}");
+            var charged = new BatteryChargeViewModel();
+            Console.WriteLine($"Charge mode through the bridge: {await charged.GetCurrentBatteryModeSelection()}");
+            var managed = new SetBatteryScheduleViewModel();
+            await managed.GetCurrentPeakShiftAndThresholdValues();
+            Console.WriteLine($"Managed mode: {managed.IsManagedMode}, warning: {managed.PeakWarning}");
+            Console.WriteLine($"Let IXVEVO manage through the bridge: {await charged.SetLetHPManageMyBatterySelection()}");
             #endregion
         }
     }
