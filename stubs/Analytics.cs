@@ -31,10 +31,7 @@ namespace IXVEVO.Analytics.DataClass
     {
         public DataClassFieldInfoAttribute(string order)
         {
-            Order = order;
         }
-
-        public string Order { get; }
 
         public string Type { get; set; }
 

@@ -24,7 +24,7 @@ namespace Microsoft.Toolkit.Uwp.Helpers
             }
 
             existing?.Unregister(true);
-            return new BackgroundTaskRegistration(taskName, taskEntryPoint, trigger, conditions);
+            return new BackgroundTaskRegistration(taskName, trigger);
         }
 
         /// <summary>

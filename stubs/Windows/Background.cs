@@ -61,12 +61,10 @@ namespace Windows.ApplicationModel.Background
     {
         private static readonly ConcurrentDictionary<Guid, IBackgroundTaskRegistration> Tasks = new ConcurrentDictionary<Guid, IBackgroundTaskRegistration>();
 
-        internal BackgroundTaskRegistration(string name, string taskEntryPoint, IBackgroundTrigger trigger, IBackgroundCondition[] conditions)
+        internal BackgroundTaskRegistration(string name, IBackgroundTrigger trigger)
         {
             Name = name;
-            TaskEntryPoint = taskEntryPoint;
             Trigger = trigger;
-            Conditions = conditions;
             Tasks[TaskId] = this;
         }
 
@@ -76,11 +74,7 @@ namespace Windows.ApplicationModel.Background
 
         public string Name { get; }
 
-        public string TaskEntryPoint { get; }
-
         public IBackgroundTrigger Trigger { get; }
-
-        public IBackgroundCondition[] Conditions { get; }
 
         public event BackgroundTaskProgressEventHandler Progress;
 
@@ -136,13 +130,7 @@ namespace Windows.ApplicationModel.Background
     {
         public SystemTrigger(SystemTriggerType triggerType, bool oneShot)
         {
-            TriggerType = triggerType;
-            OneShot = oneShot;
         }
-
-        public SystemTriggerType TriggerType { get; }
-
-        public bool OneShot { get; }
     }
 
     /// <summary>
@@ -152,13 +140,7 @@ namespace Windows.ApplicationModel.Background
     {
         public TimeTrigger(uint freshnessTime, bool oneShot)
         {
-            FreshnessTime = freshnessTime;
-            OneShot = oneShot;
         }
-
-        public uint FreshnessTime { get; }
-
-        public bool OneShot { get; }
     }
 
     public enum SystemConditionType
@@ -173,9 +155,6 @@ namespace Windows.ApplicationModel.Background
     {
         public SystemCondition(SystemConditionType conditionType)
         {
-            ConditionType = conditionType;
         }
-
-        public SystemConditionType ConditionType { get; }
     }
 }

@@ -256,13 +256,7 @@ namespace Windows.UI.Notifications
     {
         public ScheduledToastNotification(XmlDocument content, DateTimeOffset deliveryTime)
         {
-            Content = content;
-            DeliveryTime = deliveryTime;
         }
-
-        public XmlDocument Content { get; }
-
-        public DateTimeOffset DeliveryTime { get; }
 
         public string Id { get; set; }
     }
