@@ -126,7 +126,7 @@ namespace IXVEVO.PowerManagerBridge
         private void Connection_RequestReceived(AppServiceConnection sender, AppServiceRequestReceivedEventArgs args)
         {
             var message = args.Request.Message;
-            var request = message["request"] as string;
+            var request = message.TryGetValue("request", out object requestValue) ? requestValue as string : null;
 
             if (request != null)
             {
@@ -329,7 +329,7 @@ namespace IXVEVO.PowerManagerBridge
         /// </summary>
         private void GetCasl(AppServiceRequestReceivedEventArgs args)
         {
-            var queryString = args.Request.Message["value"] as string;
+            var queryString = args.Request.Message.TryGetValue("value", out object value) ? value as string : null;
             UpdateRequest("Casl command: " + queryString);
 
             string returnString = string.Empty;
@@ -384,8 +384,8 @@ namespace IXVEVO.PowerManagerBridge
         {
             string returnString = string.Empty;
             var returnMessage = new ValueSet();
-            var queryString = args.Request.Message["value"] as string;
-            var setQueryString = args.Request.Message["setvalue"] as string;
+            var queryString = args.Request.Message.TryGetValue("value", out object value) ? value as string : null;
+            var setQueryString = args.Request.Message.TryGetValue("setvalue", out object setValue) ? setValue as string : null;
             if (setQueryString == null)
             {
                 // A missing "setvalue" skips both the write and the read-back. The response then
@@ -469,7 +469,7 @@ namespace IXVEVO.PowerManagerBridge
         /// </summary>
         private void ExecuteCasl(AppServiceRequestReceivedEventArgs args)
         {
-            var queryString = args.Request.Message["value"] as string;
+            var queryString = args.Request.Message.TryGetValue("value", out object value) ? value as string : null;
             UpdateRequest("Casl command: " + queryString);
 
             string returnString = string.Empty;
@@ -526,10 +526,12 @@ namespace IXVEVO.PowerManagerBridge
             {
                 string managedMIK = "";
                 
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\IXVEVO\InstrumentedServices\v1", "SELECT * FROM SW_PeakShift");
                 // The loop stops at the first instance reporting IsManaged true. With no
                 // instances, or on any WMI error such as a missing namespace, the result is false.
-                foreach(ManagementObject MIKValue in searcher.Get())
+                // The searcher and its results are disposed however the scan ends.
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\IXVEVO\InstrumentedServices\v1", "SELECT * FROM SW_PeakShift"))
+                using (ManagementObjectCollection results = searcher.Get())
+                foreach(ManagementObject MIKValue in results)
                 {
                     // A null IsManaged makes ToString throw, which ends the scan with false.
                     managedMIK = MIKValue.GetPropertyValue("IsManaged").ToString();
@@ -558,7 +560,7 @@ namespace IXVEVO.PowerManagerBridge
         /// </summary>        
         private void GetWmi(AppServiceRequestReceivedEventArgs args)
         {
-            var queryString = args.Request.Message["value"] as string;
+            var queryString = args.Request.Message.TryGetValue("value", out object value) ? value as string : null;
             UpdateRequest("Value name: " + queryString);
 
             string returnString = string.Empty;
@@ -577,8 +579,10 @@ namespace IXVEVO.PowerManagerBridge
                     // The query runs against the default WMI namespace. For a name that is not a
                     // Win32_BIOS property, the error surfaces while enumerating, and the catch
                     // below returns its message as the response.
-                    var searcher = new ManagementObjectSearcher("SELECT " + queryString + " FROM Win32_BIOS");
-                    foreach (ManagementObject wmi_HD in searcher.Get())
+                    // The searcher and its results are disposed however the enumeration ends.
+                    using (var searcher = new ManagementObjectSearcher("SELECT " + queryString + " FROM Win32_BIOS"))
+                    using (ManagementObjectCollection results = searcher.Get())
+                    foreach (ManagementObject wmi_HD in results)
                     {
                         foreach (PropertyData prop in wmi_HD.Properties)
                             if (queryString != null && prop.Name.ToLower() == queryString.ToLower())
@@ -590,7 +594,6 @@ namespace IXVEVO.PowerManagerBridge
                                 break;
                             }
                     }
-                    searcher.Dispose();
                 }
             }
             catch (Exception ex)
