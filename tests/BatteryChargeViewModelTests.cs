@@ -77,6 +77,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
             Host.OnUiThread(async () =>
             {
                 var viewModel = new BatteryChargeViewModel();
+                await viewModel.GetCurrentBatteryModeSelection();
                 Assert.True(viewModel.CheckIfBatteryHealthModeManagerSupported());
                 Assert.True(await viewModel.CheckIfICSSupported());
                 Assert.False(await viewModel.CheckIHSSupported());
@@ -87,6 +88,10 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
                 Assert.True(await viewModel.CheckIHSSupported());
                 Assert.Equal("false", Settings[ICSConstants.ICSSupported]);
                 Assert.Equal("true", Settings[ICSConstants.IHSSupported]);
+
+                laptop.BatteryChargeControl = null;
+                await viewModel.GetCurrentBatteryModeSelection();
+                Assert.False(viewModel.CheckIfBatteryHealthModeManagerSupported());
             });
         }
 
@@ -143,6 +148,20 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
 
             Assert.All(new[] { DataCollectionMonitoringTaskName, ChargeTimeMonitoringTaskName, ICSTimeZoneTaskName, ICSPowerStateChanged }, name => Assert.True(Host.HasTask(name)));
             Assert.False(Host.HasTask(BatteryTriggeredTaskName));
+        }
+
+        [Fact]
+        public void IntelligentChargingIsSwitchedOnOnceTheBridgeHasWrittenTheManagedText()
+        {
+            var laptop = Host.Reset();
+            laptop.CustomCapabilityAvailable = false;
+            Host.ConnectBridge(request => LetHPManageMyBatteryCharging);
+            using (var service = new IntelligentChargingService(ICSConstants.ICSCommunicator))
+            {
+                Host.OnUiThread(async () => Assert.True(await new BatteryChargeViewModel().SetIntelligentChargeScheulerON()));
+            }
+
+            Assert.True(Host.HasTask(DataCollectionMonitoringTaskName));
         }
 
         [Fact]

@@ -113,6 +113,9 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
                 Assert.Equal("90%", details.FullChargeCapacity);
                 Assert.Equal("86°F (30.0°C)", details.Temperature);
                 Assert.Equal("120", details.CycleCount);
+
+                info = info.Replace("<DesignCapacity>4000", "<DesignCapacity>0");
+                Assert.Null(await new BatteryStatusViewModel().GetBatteryInfo());
             });
 
             Assert.Equal("executeCasl", requests[0]["request"]);

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using IXVEVO.PowerManagerClientLibrary.CASLAccess;
 using IXVEVO.PowerManagerClientLibrary.ViewModel;
+using Windows.ApplicationModel.Background;
 using Xunit;
 
 namespace IXVEVO.PowerManagerClientLibrary.Tests
@@ -30,6 +33,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
             Assert.Equal(PowerManagerErrors.NoError, await viewModel.ValidatePowerManager());
             Assert.True(CommonViewModel.IsPeakShiftSupported);
             Assert.True(CommonViewModel.IsBatteryChargeSupported);
+            Assert.Equal("Charging", await AppServiceAccess.Instance.ServiceGetCasl(PowerConstants.Batterychargecommand));
         }
 
         [Theory]
@@ -65,6 +69,18 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
 
             names.Sort();
             Assert.Equal(new[] { "ApplicationTriggeredICSService", "TimeTriggeredPMNotificationService", "UserLoginTriggeredPMNotificationService" }, names);
+        }
+
+        [Fact]
+        public void ProgressReportedFromABackgroundThreadIsShown()
+        {
+            Host.Reset();
+            Host.OnUiThread(async () =>
+            {
+                new CommonViewModel().BackgroundServiceRegistration();
+                await BackgroundTaskRegistration.AllTasks.Values.Cast<BackgroundTaskRegistration>().First().ReportProgress(40);
+                Assert.Equal("Progress: 40%", CommonViewModel.BackgroundTaskProgress);
+            });
         }
 
         [Fact]

@@ -56,7 +56,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
 
         /// <summary>
         /// Opens the bridge's connection to the app, which the app takes as its own; the bridge answers each
-        /// request with the response given for it, and keeps the requests.
+        /// request from its own thread with the response given for it, and keeps the requests.
         /// </summary>
         internal static List<ValueSet> ConnectBridge(Func<ValueSet, string> response, string mik = "false")
         {
@@ -66,7 +66,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
             bridge.RequestReceived += (sender, args) =>
             {
                 requests.Add(args.Request.Message);
-                args.Request.SendResponseAsync(new ValueSet { { "response", response(args.Request.Message) }, { "mik", mik } });
+                Task.Run(() => args.Request.SendResponseAsync(new ValueSet { { "response", response(args.Request.Message) }, { "mik", mik } }));
             };
             Assert.Equal(AppServiceConnectionStatus.Success, bridge.OpenAsync().Result);
             return requests;
@@ -97,7 +97,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
                 {
                     Application.Current.Exit();
                 }
-            }));
+            })) { IsBackground = true };
             thread.Start();
             Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "the UI thread did not finish");
             error?.Throw();

@@ -51,8 +51,8 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
                 await viewModel.GetCurrentPeakShiftAndThresholdValues();
                 Assert.Equal(60, viewModel.ThresholdSliderValue);
                 Assert.Equal(7, viewModel.SelectedPeakList.Count);
-                Assert.Equal("17:0", Day(viewModel, "Monday").PeakStartTime);
-                Assert.Equal("20:0", Day(viewModel, "Monday").PeakEndTime);
+                Assert.Equal("17:00", Day(viewModel, "Monday").PeakStartTime);
+                Assert.Equal("20:00", Day(viewModel, "Monday").PeakEndTime);
                 Assert.Null(Day(viewModel, "Sunday").PeakStartTime);
                 Assert.False(viewModel.IsManagedMode);
 
@@ -89,7 +89,9 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
             var viewModel = new SetBatteryScheduleViewModel();
             Assert.True(viewModel.SetPeakShiftInput(DayOfWeek.Monday, Today.AddHours(17.5), Today.AddHours(18)));
             Assert.Equal("17:30", Day(viewModel, "Monday").PeakStartTime);
-            Assert.Equal("18:0", Day(viewModel, "Monday").PeakEndTime);
+            Assert.Equal("18:00", Day(viewModel, "Monday").PeakEndTime);
+            Assert.True(viewModel.SetPeakShiftInput(DayOfWeek.Sunday, Today.AddHours(9.5), Today.AddHours(11)));
+            Assert.Equal("09:30", Day(viewModel, "Sunday").PeakStartTime);
 
             Assert.False(viewModel.SetPeakShiftInput(DayOfWeek.Tuesday, Today.AddHours(17.25), Today.AddHours(20)));
             Assert.False(viewModel.SetPeakShiftInput(DayOfWeek.Tuesday, Today.AddHours(17), Today.AddHours(20.75)));
@@ -112,16 +114,48 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
                 viewModel.ThresholdSliderValue = 20;
 
                 await ApplyAndReadBack(viewModel);
-                Assert.Equal("17:0", laptop.PeakShift["Monday"]["Start"]);
-                Assert.Equal("20:0", laptop.PeakShift["Monday"]["Stop"]);
+                Assert.Equal("17:00", laptop.PeakShift["Monday"]["Start"]);
+                Assert.Equal("20:00", laptop.PeakShift["Monday"]["Stop"]);
                 Assert.Empty(laptop.PeakShift["Sunday"]);
-                Assert.Equal("17:0", Day(viewModel, "Monday").PeakStartTime);
+                Assert.Equal("17:00", Day(viewModel, "Monday").PeakStartTime);
                 Assert.Equal(25, laptop.BatterySwitchThreshold);
                 Assert.Equal(25, viewModel.ThresholdSliderValue);
             });
 
             var sent = AnalyticsSession.Sent.Select(e => $"{e["eventname"]} {e["eventpar1"]} {e["eventpar2"]}").ToList();
-            Assert.Equal(new[] { "PeakWindow Monday 170", "AppState", "ChargingThresh 15 25" }, sent.Select(e => e.StartsWith("AppState") ? "AppState" : e));
+            Assert.Equal(new[] { "PeakWindow Monday 1700", "AppState", "ChargingThresh 15 25" }, sent.Select(e => e.StartsWith("AppState") ? "AppState" : e));
+        }
+
+        [Fact]
+        public void TodaysWindowSetOnTheHourIsReadBackThroughTheBridge()
+        {
+            var laptop = Host.Reset();
+            laptop.CustomCapabilityAvailable = false;
+            DayOfWeek today = DateTime.Now.DayOfWeek;
+            var input = new SetBatteryScheduleViewModel();
+            input.SetPeakShiftInput(today, Today.AddHours(9), Today.AddHours(17));
+            string start = Day(input, today.ToString()).PeakStartTime;
+            string schedule = $"<GetPeakShiftTimesOutput><Output><Data><{today}><Timespan><Start>{start}</Start><Stop>17:00</Stop></Timespan></{today}></Data></Output></GetPeakShiftTimesOutput>";
+            Host.ConnectBridge(request => (string)request["value"] == PowerConstants.Peakshiftcommand ? schedule : "80");
+
+            Host.OnUiThread(() => new SetBatteryScheduleViewModel().GetCurrentPeakShiftAndThresholdValues());
+            Assert.Equal(start, ((Windows.Storage.ApplicationDataCompositeValue)Windows.Storage.ApplicationData.Current.LocalSettings.Values[today.ToString()])["starttime"]);
+        }
+
+        [Fact]
+        public void AThresholdTheLaptopRefusesEndsTheWrite()
+        {
+            var laptop = Host.Reset();
+            laptop.MinimumAcceptedThreshold = 100;
+            Host.OnUiThread(async () =>
+            {
+                var viewModel = new SetBatteryScheduleViewModel();
+                await viewModel.GetCurrentPeakShiftAndThresholdValues();
+                viewModel.ThresholdSliderValue = 50;
+                viewModel.SetBatteryThreshold();
+            });
+
+            Assert.Equal(80, laptop.BatterySwitchThreshold);
         }
 
         [Fact]
@@ -189,6 +223,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
         [InlineData(120, 99)]
         [InlineData(42, 40)]
         [InlineData(43, 45)]
+        [InlineData(98, 99)]
         [InlineData(60, 60)]
         public void TheThresholdSliderIsClampedAndRoundedToFive(int value, int expected)
         {

@@ -122,7 +122,7 @@ namespace Hp.Bridge.Client.SDKs.CaslSDK.Commands
         public bool GetBatteryChargeControl(ref string chargeControl)
         {
             chargeControl = Laptop.BatteryChargeControl;
-            return true;
+            return chargeControl != null;
         }
 
         public bool SetBatteryChargeControl(string chargeControl)

@@ -55,7 +55,7 @@ namespace Stubs
 
         /// <summary>
         /// The BIOS setting "Battery Health Manager": its possible values (those of BIOS type 1 by default) and its
-        /// current value, which is the charge control.
+        /// current value, which is the charge control; a null charge control is a laptop without the setting.
         /// </summary>
         public string[] ChargeControlValues { get; set; } = { "Let IXVEVO manage my battery charging", "Maximize my battery health", "Minimize Battery Health Management" };
 

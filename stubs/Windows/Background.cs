@@ -1,6 +1,6 @@
 // Stand-in for the Windows Runtime app host: background-task registrations and their triggers. The tasks themselves
 // are not in this repository: an application trigger that is requested reports each task registered with it as
-// completed.
+// completed, and a test reports a task's progress in its place.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -88,6 +88,14 @@ namespace Windows.ApplicationModel.Background
         internal void Complete()
         {
             Completed?.Invoke(this, new BackgroundTaskCompletedEventArgs());
+        }
+
+        /// <summary>
+        /// The running task's report of its progress, which reaches the app on a background thread.
+        /// </summary>
+        public Task ReportProgress(uint progress)
+        {
+            return Task.Run(() => Progress?.Invoke(this, new BackgroundTaskProgressEventArgs { Progress = progress }));
         }
     }
 

@@ -116,16 +116,6 @@ namespace Windows.UI.Xaml
     }
 
     /// <summary>
-    /// The app's window.
-    /// </summary>
-    public sealed class Window
-    {
-        public static Window Current { get; } = new Window();
-
-        public CoreDispatcher Dispatcher => CoreDispatcher.Main;
-    }
-
-    /// <summary>
     /// Frame thickness.
     /// </summary>
     public struct Thickness

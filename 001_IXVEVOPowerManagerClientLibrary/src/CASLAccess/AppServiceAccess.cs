@@ -592,9 +592,7 @@ namespace IXVEVO.PowerManagerClientLibrary.CASLAccess
                             break;
                         case "PowerControl.BatteryChargeInfo":
                             string chargeInfo = string.Empty;
-                            // This case reads charge control, not charge info, so it returns the
-                            // same value as PowerControl.BatteryChargeControl.
-                            isSuccess = fusionPowerInstance.GetBatteryChargeControl(ref chargeInfo);
+                            isSuccess = fusionPowerInstance.GetBatteryChargeInfo(ref chargeInfo);
                             if (isSuccess)
                             {
                                 apiResponse.caslResult = chargeInfo;

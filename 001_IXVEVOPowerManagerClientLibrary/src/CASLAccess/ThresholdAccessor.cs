@@ -53,8 +53,8 @@ namespace IXVEVO.PowerManagerClientLibrary.CASLAccess
 
             //Set the minimum threshold value
             string getValue = MinimumBatteryThreshold.ToString();
-            // Retries until the service echoes back exactly what was sent, or validation reports
-            // the service as unreachable.
+            // Retries until the service echoes back exactly what was sent, validation reports the
+            // service as unreachable, or the floor has passed 99, the highest threshold allowed.
             do
             {
                 getValue = await AppServiceAccess.Instance.ServiceSetCasl("PowerControl.BatterySwitchThreshold", sendValue);
@@ -77,7 +77,7 @@ namespace IXVEVO.PowerManagerClientLibrary.CASLAccess
             // Images are set according to the "BatterySwitchThreshold" value passed back from the DLL and we need the correct value to be set in registry.
             // Here sendValue is the value called by user and GetValue is a value returned by HPMcasl(which dll should update to image settings)
             // If incorrect value is set in caslcore then image will not be set accordingly.
-            } while (ViewModel.CommonViewModel.IsValidationFailure != PowerManagerErrors.CASLNotAccess &&  !sendValue.Equals(getValue));
+            } while (ViewModel.CommonViewModel.IsValidationFailure != PowerManagerErrors.CASLNotAccess &&  !sendValue.Equals(getValue) && MinimumBatteryThreshold <= 99);
 
             // Update the battery threshold value after set operation is succedded.
             BatteryThresholdValue = Convert.ToUInt32(getValue);

@@ -60,7 +60,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Model
                 Convert.ToDateTime(this.PeakStartTime) < Convert.ToDateTime(this.PeakEndTime))
             {
                 var interval = DateTime.Parse(this.PeakEndTime) - DateTime.Parse(this.PeakStartTime);
-                // Interval is in hours and may be fractional, e.g. "8:0" to "17:30" gives "9.5".
+                // Interval is in hours and may be fractional, e.g. "08:00" to "17:30" gives "9.5".
                 this.PeakInterval = interval.TotalHours.ToString();
             }
         }
@@ -73,8 +73,8 @@ namespace IXVEVO.PowerManagerClientLibrary.Model
             var minutesValue = (int)(((decimal)timeInDoubleFormat % 1m) * 100m);
             var hoursValue = (int)timeInDoubleFormat;
             var timeInTimeSpan = new TimeSpan(hoursValue, minutesValue, 0);
-            // Minutes are not zero-padded, so 9.05 becomes "9:5" and 8.0 becomes "8:0".
-            return timeInTimeSpan.Hours + ":" + timeInTimeSpan.Minutes;
+            // Hours and minutes are zero-padded, so 9.05 becomes "09:05" and 8.0 becomes "08:00".
+            return timeInTimeSpan.Hours.ToString("00") + ":" + timeInTimeSpan.Minutes.ToString("00");
         }
 
         #endregion

@@ -106,13 +106,12 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                             mode = PowerConstants.BatteryChargeControlMode.Minimize_My_Battery_Health_Management;
                         }
 
-                        // The lambda starts the two async checks but does not await them.
-                        // isICSSupported and isIHSSupported may still be unset when the code below
-                        // reads them.
-                        await Task.Factory.StartNew(() =>
+                        // Both checks are awaited, so isICSSupported and isIHSSupported are set
+                        // when the code below reads them.
+                        await Task.Run(async () =>
                         {
-                            CheckIfICSSupported();
-                            CheckIHSSupported();
+                            await CheckIfICSSupported();
+                            await CheckIHSSupported();
                         });
                     }
                     else // FusionAccess Unavailable Flow
@@ -175,12 +174,12 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                                     // first time managed mode is found.
                                     if ((isICSSupported || isIHSSupported) && GetSettings(ICSConstants.ICSChangedSetting).ToLower() == Setting.ToString().ToLower())
                                     {
-                                        // The returned task is not awaited inside the lambda, so
-                                        // this await finishes before
+                                        // The returned task is awaited inside the lambda, so
+                                        // this await finishes after
                                         // SetIntelligentChargeScheulerON does.
-                                        await Task.Factory.StartNew(() =>
+                                        await Task.Run(async () =>
                                         {
-                                            SetIntelligentChargeScheulerON();
+                                            await SetIntelligentChargeScheulerON();
                                         });
                                     }
 
@@ -305,9 +304,8 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
         /// <returns>bool: Returns true if Supported false if not.</returns>
         public virtual bool CheckIfBatteryHealthModeManagerSupported()
         {
-            // The call starts a new fetch each time, and only the returned task is tested for
-            // null. It does not await the result.
-            if (powerAccesser.GetBatteryChargeControlDetails() != null)
+            // Support is what the last fetch of the charge control found; callers fetch it first.
+            if (AppServiceAccess.Instance.IsBHMSupported)
             {
                 // The field is set to true exactly when this method returns true, despite the
                 // "Not" in its name.
@@ -453,9 +451,9 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
 
                     if (powerAccesser != null)
                     {
-                        // SetHPinBIOS is async void and is not awaited. The comparison below may
-                        // read SetBatteryControlValue from before this write completes.
-                        SetHPinBIOS();
+                        // The write is awaited, so the comparison below reads the value the
+                        // firmware reports for it.
+                        await SetHPinBIOS();
 
                         // The ICS task is registered and the background task signalled only when
                         // the firmware reports the requested managed value.
@@ -512,12 +510,12 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                         // every start and stop set to null.
                         if (isICSSupported)
                         {
-                            ICSPowerValues();
+                            await ICSPowerValues();
                         }
 
                         if (isIHSSupported)
                         {
-                            IHSPowerValues();
+                            await IHSPowerValues();
                         }
 
                         // After ICS is turned off, the peak-shift task replaces the ICS background
@@ -604,7 +602,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
         {
             try
             {
-                SetHPinBIOS();
+                await SetHPinBIOS();
 
                 var settingPeakShift = GetSettings(Constants.isPeakShiftEnabled).ToLower();
                 var ValueSetting = true;
@@ -612,7 +610,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                 {
                     // An active peak-shift schedule is cleared in firmware before switching to
                     // managed mode.
-                    DisablePeakShift();
+                    await DisablePeakShift();
 
                     SetSettings(Constants.isPeakShiftEnabled, false.ToString().ToLower());
                 }
@@ -647,7 +645,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                 var isSetting = true;
                 if (setting == isSetting.ToString().ToLower())
                 {
-                    DisablePeakShift();
+                    DisablePeakShift().Wait();
                     SetSettings(Constants.isPeakShiftEnabled, false.ToString().ToLower());
                 }
             });
@@ -663,7 +661,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                 var isSetting = true;
                 if (setting == isSetting.ToString().ToLower())
                 {
-                    DisablePeakShift();
+                    DisablePeakShift().Wait();
                     SetSettings(Constants.isPeakShiftEnabled, false.ToString().ToLower());
                 }
             });
@@ -794,20 +792,19 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
             ToastNotifier.Show(toast);
         }
 
-        internal void ICSPowerValues()
+        internal async Task ICSPowerValues()
         {
-            // GetPowerValueForICS is not awaited, so the nulling and the write below may use
-            // currentData from before this fetch completes.
-            GetPowerValueForICS();
+            // The fetch is awaited, so the nulling and the write below use its currentData.
+            await GetPowerValueForICS();
             SetCurrentObjectValuesToNull(currentData);
             SetPowerCaslForICS();
         }
 
-        internal void IHSPowerValues()
+        internal async Task IHSPowerValues()
         {
-            // The fetch is not awaited, so the IHS write may use data from an earlier fetch,
-            // including ICS data held in the shared currentData.
-            GetPowerValueForIHS();
+            // The fetch is awaited, so the IHS write uses the IHS data it leaves in the shared
+            // currentData.
+            await GetPowerValueForIHS();
             SetCurrentObjectValuesToNull(currentData);
             SetPowerCaslForIHS();
         }
@@ -850,10 +847,9 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
         }
 
         /// <summary>
-        /// This method is async void, so callers cannot await it and its exceptions are caught only
-        /// here.
+        /// Its exceptions are caught only here.
         /// </summary>
-        internal virtual async void SetHPinBIOS()
+        internal virtual async Task SetHPinBIOS()
         {
             try
             {
@@ -894,11 +890,11 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
             }
         }
 
-        internal virtual void DisablePeakShift()
+        internal virtual async Task DisablePeakShift()
         {
-            // The fetch is not awaited, so the schedule cleared below may be stale or null. A null
+            // The fetch is awaited, so the schedule cleared below is the current one. A null
             // schedule is skipped by the nulling step but is still written.
-            GetPowerValue();
+            await GetPowerValue();
 
             SetCurrentObjectValuesToNullForPeakShift(currentDataForPeakShift);
             SetPowerCasl();
@@ -1320,10 +1316,10 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                         data = powerAccesser.BatteryControlValue;
                         _currentBatteryMode = data;
 
-                        await Task.Factory.StartNew(() =>
+                        await Task.Run(async () =>
                         {
-                            CheckIfICSSupported();
-                            CheckIHSSupported();
+                            await CheckIfICSSupported();
+                            await CheckIHSSupported();
                         });
                     }
 
@@ -1360,9 +1356,9 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                                 {
                                     if ((isICSSupported || isIHSSupported) && GetSettings(ICSConstants.ICSChangedSetting).ToLower() == Setting.ToString().ToLower())
                                     {
-                                        await Task.Factory.StartNew(() =>
+                                        await Task.Run(async () =>
                                         {
-                                            SetIntelligentChargeScheulerON();
+                                            await SetIntelligentChargeScheulerON();
                                         });
                                     }
 

@@ -284,9 +284,12 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                     batteryDetails =
                         powerAccesser.GetBatteryInfoValueCasl.Output.Data;
                     // The result is built on the main view dispatcher. res is assigned inside the
-                    // callback and read after the await completes.
+                    // callback and read after the await completes; an error inside the callback
+                    // does not reach the catch below, so it is caught there and gives null.
                     await CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                      {
+                         try
+                         {
                          if (batteryDetails != null)
                          {
                              res = new BatteryDetails();
@@ -329,6 +332,12 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                              res.SerialNumber =
                              batteryDetails.SerialNumber;
                              res.CycleCount = batteryDetails.CycleCount;
+                         }
+                         }
+                         catch (Exception ex)
+                         {
+                             FileLogger.LogError(ex.Message);
+                             res = null;
                          }
                      });
                 }

@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Windows.ApplicationModel.AppService;
+using Windows.ApplicationModel.Core;
 using Windows.ApplicationModel.Background;
 using Windows.Storage;
 using Windows.UI.Core;
@@ -455,9 +456,9 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
         /// <param name="args"></param>
         private static void OnProgress(IBackgroundTaskRegistration task, BackgroundTaskProgressEventArgs args)
         {
-            // Progress events arrive on a background thread, so the update is queued on the
-            // window's dispatcher. The RunAsync result is not awaited.
-            Window.Current.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+            // Progress events arrive on a background thread, which has no current window, so the
+            // update is queued on the main view's dispatcher. The RunAsync result is not awaited.
+            CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {
                 // args.Progress is a uint, formatted as e.g. "Progress: 40%".
                 BackgroundTaskProgress = "Progress: " + args.Progress + "%";

@@ -114,7 +114,8 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
             {
                 // Out-of-range input is clamped before any rounding, so 7 becomes 15 and 120
                 // becomes 99. Values inside the range that are not multiples of 5 are rounded to
-                // the nearest 5: 17 becomes 15, 18 becomes 20, 43 becomes 45.
+                // the nearest 5, but not above 99: 17 becomes 15, 18 becomes 20, 43 becomes 45,
+                // 98 becomes 99.
                 if (value < 15)
                 {
                     this.thresholdSliderValue = 15;
@@ -125,7 +126,7 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                 }
                 else if (value % 5 != 0)
                 {
-                    this.thresholdSliderValue = this.GetMod5ThresholdValue(value);
+                    this.thresholdSliderValue = Math.Min(this.GetMod5ThresholdValue(value), 99);
                 }
                 else
                 {
@@ -1354,13 +1355,13 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                     }
                     else
                     {
-                        // The hour and minute are written without padding, so a start of 9:30 is
-                        // stored as "9:30".
-                        var st = Convert.ToString(peakStartTime.Hour);
-                        var sm = Convert.ToString(peakStartTime.Minute);
+                        // The hour and minute are padded to two digits, so a start of 9:30 is
+                        // stored as "09:30", the "HH:mm" form the schedule is read back in.
+                        var st = peakStartTime.Hour.ToString("00");
+                        var sm = peakStartTime.Minute.ToString("00");
                         var startTime = st + ":" + sm;
-                        var et = Convert.ToString(peakEndTime.Hour);
-                        var em = Convert.ToString(peakEndTime.Minute);
+                        var et = peakEndTime.Hour.ToString("00");
+                        var em = peakEndTime.Minute.ToString("00");
                         var endTime = et + ":" + em;
                         // If the day is not in the list, obj is null. The exception is caught
                         // below and the result is false.

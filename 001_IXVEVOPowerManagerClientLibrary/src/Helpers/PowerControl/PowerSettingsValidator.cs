@@ -36,10 +36,13 @@ namespace IXVEVO.PowerManagerClientLibrary.Helpers.PowerControl
                 PowerSettingsError = "Please select a atleast one time interval";
                 return false; 
             }
-            // DateTime.Parse uses the current culture and throws FormatException on text it cannot
-            // read. An empty string is not caught by the null check above.
-            DateTime startTime = DateTime.Parse(currentInterval.Start);
-            DateTime stopTime = DateTime.Parse(currentInterval.Stop);
+            // Times are read in the current culture. Text it cannot read, such as an empty string,
+            // fails as an invalid interval.
+            if (!DateTime.TryParse(currentInterval.Start, out DateTime startTime) || !DateTime.TryParse(currentInterval.Stop, out DateTime stopTime))
+            {
+                PowerSettingsError = "Please select a valid Charging Scheduler time interval";
+                return false;
+            }
             // Times with no date parse onto today's date, so a window crossing midnight, such as
             // 22:00 to 02:00, is rejected.
             if (stopTime.CompareTo(startTime) > 0)
@@ -64,9 +67,12 @@ namespace IXVEVO.PowerManagerClientLibrary.Helpers.PowerControl
                 PowerSettingsError = "Please select a atleast one time interval";
                 return false; 
             }
-            // Throws on unparseable or empty text, in the same way as the interval overload.
-            DateTime start = DateTime.Parse(startTime);
-            DateTime stop = DateTime.Parse(endTime);
+            // Unparseable or empty text fails, in the same way as the interval overload.
+            if (!DateTime.TryParse(startTime, out DateTime start) || !DateTime.TryParse(endTime, out DateTime stop))
+            {
+                PowerSettingsError = "Please select a valid Charging Scheduler time interval";
+                return false;
+            }
             if (stop.CompareTo(start) > 0)
             {
                 return true;
