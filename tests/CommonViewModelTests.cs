@@ -78,7 +78,8 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
             Host.OnUiThread(async () =>
             {
                 new CommonViewModel().BackgroundServiceRegistration();
-                await BackgroundTaskRegistration.AllTasks.Values.Cast<BackgroundTaskRegistration>().First().ReportProgress(40);
+                await BackgroundTaskRegistration.AllTasks.Values.Cast<BackgroundTaskRegistration>().First(task => task.Name == "TimeTriggeredPMNotificationService").ReportProgress(40);
+                await Task.Yield();
                 Assert.Equal("Progress: 40%", CommonViewModel.BackgroundTaskProgress);
             });
         }
