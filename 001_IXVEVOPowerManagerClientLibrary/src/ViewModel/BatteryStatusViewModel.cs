@@ -284,8 +284,8 @@ namespace IXVEVO.PowerManagerClientLibrary.ViewModel
                     batteryDetails =
                         powerAccesser.GetBatteryInfoValueCasl.Output.Data;
                     // The result is built on the main view dispatcher. res is assigned inside the
-                    // callback and read after the await completes; an error inside the callback
-                    // does not reach the catch below, so it is caught there and gives null.
+                    // callback and read after the await completes. An error inside the callback
+                    // would not reach the catch below, so the callback catches it and gives null.
                     await CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
                      {
                          try
