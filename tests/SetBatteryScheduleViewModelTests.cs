@@ -7,6 +7,7 @@ using IXVEVO.Analytics.Consent;
 using IXVEVO.Analytics.Session;
 using IXVEVO.PowerManagerClientLibrary.Model;
 using IXVEVO.PowerManagerClientLibrary.ViewModel;
+using Windows.Storage;
 using Xunit;
 
 namespace IXVEVO.PowerManagerClientLibrary.Tests
@@ -139,7 +140,7 @@ namespace IXVEVO.PowerManagerClientLibrary.Tests
             Host.ConnectBridge(request => (string)request["value"] == PowerConstants.Peakshiftcommand ? schedule : "80");
 
             Host.OnUiThread(() => new SetBatteryScheduleViewModel().GetCurrentPeakShiftAndThresholdValues());
-            Assert.Equal(start, ((Windows.Storage.ApplicationDataCompositeValue)Windows.Storage.ApplicationData.Current.LocalSettings.Values[today.ToString()])["starttime"]);
+            Assert.Equal(start, ((ApplicationDataCompositeValue)ApplicationData.Current.LocalSettings.Values[today.ToString()])["starttime"]);
         }
 
         [Fact]

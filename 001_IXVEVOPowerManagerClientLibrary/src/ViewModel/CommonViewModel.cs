@@ -14,7 +14,6 @@ using Windows.ApplicationModel.Core;
 using Windows.ApplicationModel.Background;
 using Windows.Storage;
 using Windows.UI.Core;
-using Windows.UI.Xaml;
 
 namespace IXVEVO.PowerManagerClientLibrary.ViewModel
 {
